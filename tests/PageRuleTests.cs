@@ -118,10 +118,12 @@ namespace FunctionReference.Tests
 
             P way = Wizard.Param("cxfs", 1);
             Wizard.Down(way, "fszhandler_1", "bm");
-            Assert.Contains("document.getElementById(\"cxfs_RefEdit\").onblur=cxfs_dealfsz1;", Wizard.Script("GL", way));
-            Assert.Contains("RefControlInit(\"bm_RefEdit\",\"部门\")", Wizard.Script("GL", way));
-            Assert.Contains("id='bm_RefEdit' readOnly  value='部门'", Wizard.Script("HR", way));
-            Assert.DoesNotContain("RefControlInit(\"bm_RefEdit\",\"部门\")", Wizard.Script("HR", way));
+            string general = Wizard.Script("GL", way);
+            string hr = Wizard.Script("HR", way);
+            Assert.Contains("document.getElementById(\"cxfs_RefEdit\").onblur=cxfs_dealfsz1;", general);
+            Assert.Contains("RefControlInit(\"bm_RefEdit\",\"部门\")", general);
+            Assert.Contains("id='bm_RefEdit' readOnly  value='部门'", hr);
+            Assert.DoesNotContain("RefControlInit(\"bm_RefEdit\",\"部门\")", hr);
 
             P three = Wizard.Param("k.cxfs", 1);
             Wizard.Down(three, "fszhandler_3", "k.bm1");

@@ -48,7 +48,7 @@ namespace UFSoft.U8.Function.XMLService
                     return "";
                 }
                 XmlElement param = (XmlElement)function.AppendChild(function.OwnerDocument.CreateElement("param"));
-                param.SetAttribute("ParamCode", funParamID + "." + (function.ChildNodes.Count).ToString());
+                param.SetAttribute("ParamCode", funParamID + "." + function.ChildNodes.Count.ToString());
                 param.SetAttribute("Order", function.ChildNodes.Count.ToString());
                 param.SetAttribute("ParamName", (string)keyNames[key]);
             }
