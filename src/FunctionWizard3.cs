@@ -247,8 +247,12 @@ namespace FunctionReference
                 html += "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;";
                 html += "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;<input id=\"menu1\" type=\"button\" style=\"BACKGROUND-COLOR: #d4d0c8;FONT-SIZE: 9pt; VERTICAL-ALIGN: baseline; WIDTH: 45px; CURSOR: hand; FONT-FAMILY: 宋体; HEIGHT: 20px;  TEXT-ALIGN: center;\"";
                 html += "onclick=\"backto2()\" value=\"确定\" >&nbsp;";
+                html += "<input id=\"menu2\" type=\"button\" style=\"BACKGROUND-COLOR: #d4d0c8;FONT-SIZE: 9pt; VERTICAL-ALIGN: baseline; WIDTH: 45px; CURSOR: hand; FONT-FAMILY: 宋体; HEIGHT: 20px;  TEXT-ALIGN: center;\"";
+                html += "onclick=\"gengxin()\" value=\"刷新\" >&nbsp;";
                 html += "<input id=\"menu3\" type=\"button\" style=\"BACKGROUND-COLOR: #d4d0c8;FONT-SIZE: 9pt; VERTICAL-ALIGN: baseline; WIDTH: 45px; CURSOR: hand; FONT-FAMILY: 宋体; HEIGHT: 20px;  TEXT-ALIGN: center;\"";
-                html += "onclick=\"tuichu()\" value=\"取消\"></P>";
+                html += "onclick=\"tuichu()\" value=\"取消\" >&nbsp;";
+                html += "<input id=\"menu4\" type=\"button\" style=\"BACKGROUND-COLOR: #d4d0c8;FONT-SIZE: 9pt; VERTICAL-ALIGN: baseline; WIDTH: 45px; CURSOR: hand; FONT-FAMILY: 宋体; HEIGHT: 20px;  TEXT-ALIGN: center;\"";
+                html += "onclick=\"help()\" value=\"帮助\"></P>";
                 html += "<INPUT id=\"FSZ_keys\" style=\"LEFT: 574px; POSITION: absolute; TOP: 329px\" type=\"hidden\">";
                 html += "<INPUT id=\"newrowid\" style=\"LEFT: 574px; POSITION: absolute; TOP: 328px\" type=\"hidden\">";
                 html += "<INPUT id=\"mustNotNull\" style=\"LEFT: 576px; POSITION: absolute; TOP: 328px\" type=\"hidden\">";
@@ -287,8 +291,12 @@ namespace FunctionReference
                 html += "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;";
                 html += "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;<input id=\"menu1\" type=\"button\" style=\"FONT-SIZE: 9pt; VERTICAL-ALIGN: baseline; WIDTH: 45px; CURSOR: hand; FONT-FAMILY: 宋体; HEIGHT: 20px;  TEXT-ALIGN: center;border-right: #9f9f9f 1px solid;border-top: #9f9f9f 1px solid;border-left: #9f9f9f 1px solid; border-bottom: #9f9f9f 1px solid;\"";
                 html += "onclick=\"backto2()\" value=\"确定\" >&nbsp;";
+                html += "<input id=\"menu2\" type=\"button\" style=\"FONT-SIZE: 9pt; VERTICAL-ALIGN: baseline; WIDTH: 45px; CURSOR: hand; FONT-FAMILY: 宋体; HEIGHT: 20px;  TEXT-ALIGN: center;\"";
+                html += "onclick=\"gengxin()\" value=\"刷新\" >&nbsp;";
                 html += "<input id=\"menu3\" type=\"button\" style=\"FONT-SIZE: 9pt; VERTICAL-ALIGN: baseline; WIDTH: 45px; CURSOR: hand; FONT-FAMILY: 宋体; HEIGHT: 20px;  TEXT-ALIGN: center;\"";
-                html += "onclick=\"tuichu()\" value=\"取消\"></P>";
+                html += "onclick=\"tuichu()\" value=\"取消\" >&nbsp;";
+                html += "<input id=\"menu4\" type=\"button\" style=\"FONT-SIZE: 9pt; VERTICAL-ALIGN: baseline; WIDTH: 45px; CURSOR: hand; FONT-FAMILY: 宋体; HEIGHT: 20px;  TEXT-ALIGN: center;\"";
+                html += "onclick=\"help()\" value=\"帮助\"></P>";
                 html += "<INPUT id=\"FSZ_keys\" style=\"LEFT: 574px; POSITION: absolute; TOP: 329px\" type=\"hidden\">";
                 html += "<INPUT id=\"newrowid\" style=\"LEFT: 574px; POSITION: absolute; TOP: 328px\" type=\"hidden\">";
                 html += "<INPUT id=\"mustNotNull\" style=\"LEFT: 576px; POSITION: absolute; TOP: 328px\" type=\"hidden\">";

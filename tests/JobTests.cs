@@ -64,8 +64,14 @@ namespace FunctionReference.Tests
             Assert.Contains("options.add(new Option(\"是\",\"shi\"));\tdocument.getElementById(\"wjz_RefEdit\").options.add(new Option(\"否\",\"n\"));", page);
             Assert.Contains("options.add(new Option(\"金额\",\"14\"));\tdocument.getElementById(\"jetype_RefEdit\").options.add(new Option(\"外币金额\",\"外币\"));", page);
             Assert.DoesNotContain("使用关键字", page);
-            Assert.Contains("使用关键字", Wizard.Page("FS"));
-            Assert.Contains("<INPUT id=\"deptk1b_c\" style=\"WIDTH: 100px; HEIGHT: 20px\" type=\"checkbox\" onclick=\"deptk1b_c_click()\">", Wizard.Page("FS"));
+            string keywordPage = Wizard.Page("FS");
+            Assert.Contains("使用关键字", keywordPage);
+            Assert.Contains("<INPUT id=\"deptk1b_c\" style=\"WIDTH: 100px; HEIGHT: 20px\" type=\"checkbox\" onclick=\"deptk1b_c_click()\">", keywordPage);
+            foreach (string built in new string[] { page, keywordPage })
+            {
+                Assert.Matches("<input id=\"menu2\" type=\"button\" [^>]*onclick=\"gengxin\\(\\)\" value=\"刷新\" >", built);
+                Assert.Matches("<input id=\"menu4\" type=\"button\" [^>]*onclick=\"help\\(\\)\" value=\"帮助\">", built);
+            }
             Assert.Equal(10, page.Split(new string[] { "pArray.push(" }, StringSplitOptions.None).Length - 1);
             Assert.Contains("for(var i=8;i<pcount;i++){var pcode =pArray[i].substring(0,pArray[i].indexOf(\"_\"));document.getElementById(pcode+\"_id\").style.display =\"none\";}", page);
         }
