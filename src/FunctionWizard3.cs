@@ -20,6 +20,7 @@ namespace FunctionReference
         public bool isClose;
         private string hrZTH;
         private string hrZTND;
+        private object trustedActiveX;
         private WebBrowser axWebBrowser1;
         private Panel CTable;
         private System.ComponentModel.Container components;
@@ -2258,6 +2259,10 @@ namespace FunctionReference
         private void FunctionWizard3_FormClosed(object sender, FormClosedEventArgs e)
         {
             axWebBrowser1.Dispose();
+            if (trustedActiveX != null)
+            {
+                Registry.SetValue("HKEY_CURRENT_USER\\Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\Zones\\2", "1201", trustedActiveX, RegistryValueKind.DWord);
+            }
         }
 
         private bool ModifyTheSecurity()
@@ -2302,6 +2307,7 @@ namespace FunctionReference
                 try
                 {
                     Registry.SetValue("HKEY_CURRENT_USER\\Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\Zones\\2", "1201", 0, RegistryValueKind.DWord);
+                    trustedActiveX = value;
                 }
                 catch
                 {

@@ -17,13 +17,18 @@ namespace FunctionReference.Tests
         public void GetResultForAFunctionWithoutParametersSaysSoAndReturnsNothing()
         {
             Registry.CurrentUser.DeleteSubKeyTree(Zones + "ZoneMap\\Domains\\blank", false);
-            Registry.CurrentUser.DeleteSubKeyTree(Zones + "Zones\\2", false);
+            Registry.CurrentUser.CreateSubKey(Zones + "Zones\\2").SetValue("1201", 1, RegistryValueKind.DWord);
             ArrayList messages = new ArrayList();
             ArrayList forms = new ArrayList();
             string result = "before";
             string returned;
+            object whileOpen = null;
             using (Wizard.CloseMessageBoxes(messages, forms))
+            using (System.Windows.Forms.Timer watch = new System.Windows.Forms.Timer())
             {
+                watch.Interval = 50;
+                watch.Tick += delegate { whileOpen = Registry.GetValue("HKEY_CURRENT_USER\\" + Zones + "Zones\\2", "1201", null); };
+                watch.Start();
                 returned = new FunctionRef().GetResult(Wizard.Login(), ref result, "GL", "TODAY", "今天");
             }
             try
@@ -36,7 +41,8 @@ namespace FunctionReference.Tests
                 Assert.True(wizard.isClose);
                 Assert.Equal("secret", ((UFSoft.U8.BPM.Common.IU8DSSSession)Wizard.Field(wizard, "aSession")).GetDWInfo().DWPassword);
                 Assert.Equal(2, Registry.GetValue("HKEY_CURRENT_USER\\" + Zones + "ZoneMap\\Domains\\blank", "about", null));
-                Assert.Equal(0, Registry.GetValue("HKEY_CURRENT_USER\\" + Zones + "Zones\\2", "1201", null));
+                Assert.Equal(0, whileOpen);
+                Assert.Equal(1, Registry.GetValue("HKEY_CURRENT_USER\\" + Zones + "Zones\\2", "1201", null));
             }
             finally
             {
