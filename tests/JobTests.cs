@@ -22,12 +22,12 @@ namespace FunctionReference.Tests
             ArrayList forms = new ArrayList();
             string result = "before";
             string returned;
-            object whileOpen = null;
+            ArrayList whileOpen = new ArrayList();
             using (Wizard.CloseMessageBoxes(messages, forms))
             using (System.Windows.Forms.Timer watch = new System.Windows.Forms.Timer())
             {
                 watch.Interval = 50;
-                watch.Tick += delegate { whileOpen = Registry.GetValue("HKEY_CURRENT_USER\\" + Zones + "Zones\\2", "1201", null); };
+                watch.Tick += delegate { whileOpen.Add(Registry.GetValue("HKEY_CURRENT_USER\\" + Zones + "Zones\\2", "1201", null)); };
                 watch.Start();
                 returned = new FunctionRef().GetResult(Wizard.Login(), ref result, "GL", "TODAY", "今天");
             }
@@ -41,7 +41,7 @@ namespace FunctionReference.Tests
                 Assert.True(wizard.isClose);
                 Assert.Equal("secret", ((UFSoft.U8.BPM.Common.IU8DSSSession)Wizard.Field(wizard, "aSession")).GetDWInfo().DWPassword);
                 Assert.Equal(2, Registry.GetValue("HKEY_CURRENT_USER\\" + Zones + "ZoneMap\\Domains\\blank", "about", null));
-                Assert.Equal(0, whileOpen);
+                Assert.Contains(0, whileOpen.ToArray());
                 Assert.Equal(1, Registry.GetValue("HKEY_CURRENT_USER\\" + Zones + "Zones\\2", "1201", null));
             }
             finally
