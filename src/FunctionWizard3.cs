@@ -1189,7 +1189,7 @@ namespace FunctionReference
             Hashtable info = GetFilterInfo(refXml);
             string script = "";
             string paramName = info["paramName"].ToString();
-            string paramValue = info["paramValue"].ToString();
+            string paramValue = Convert.ToString(info["paramValue"]);
             string fncaName = info["fncaName"].ToString();
             string refEdit = pcode + "_RefEdit";
             script = script + "<script language=\"vbscript\" event=\"BeforeBrowseWeb(sXMLFilterPara,sSQL,Cancel)\" for=\"" + refEdit + "\">\n";
@@ -1477,7 +1477,7 @@ namespace FunctionReference
             script = script + "\tfunction " + refEdit + "_BeforeBrowseWeb(sXMLFilterPara,sSQL,Cancel)\n";
             script += "\tdim keys\n";
             script = script + "\tkeys = document.getElementById(\"" + upRef + "\").getAttribute(\"DisplayText\")\n";
-            script += "\tif keys <> null then\n";
+            script += "\tif not isnull(keys) then\n";
             script += "\tif keys = \"\" then\n";
             script += "\tCancel = True\n";
             script = script + "\tMsgAlert \"请先选择\"&document.getElementById(\"" + upCode + "_id1\").innerText\n";
@@ -1486,7 +1486,6 @@ namespace FunctionReference
             script += "\tstrXMLFilter = \"<Ref>\"\n ";
             script += "\tstrXMLFilter = strXMLFilter+\"<RefSet cRefFilterSql=\"\"#FN[ckey]=N'\"&keys &\"'\"\" cRefClassFilterSql=\"\"#FN[ckey]=N'\"&keys &\"'\"\"/>\"\n ";
             script += "\tstrXMLFilter = strXMLFilter+\"</Ref>\"\n";
-            script += "\tstrXMLFilter = \"\"\n";
             if (pcode.IndexOf("k1b") >= 0)
             {
                 script = script + "\tcall document.getElementById(\"" + refEdit + "\").init(document.OBJLogin,cstr(Refid_k1b_bg) ,false,cstr(strXMLFilter)) \n";

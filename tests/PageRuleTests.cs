@@ -60,10 +60,15 @@ namespace FunctionReference.Tests
             plain.Reftype.SXml = "<f><a>x</a><b>y</b><c>z</c></f>";
             P item = Wizard.Param("item.k2b", 3);
             Wizard.Up(item, "filterhandler", "Cls", "<f><a>code</a><c>fn</c></f>");
-            string script = Wizard.Script("GL", code, plain, item);
+            P dept = Wizard.Param("dept", 4);
+            dept.Reftype.RefID = "Dept_AA";
+            dept.Reftype.SXml = "<f><a>code</a><c>fn_dept</c></f>";
+            string script = Wizard.Script("GL", code, plain, item, dept);
+            InOrder(script, "for=\"dept_RefEdit\"", "<Condition paramName='code' paramValue=''/>", "sSQL = \"fn_dept\"");
             InOrder(script, "event=\"BeforeBrowseWeb(sXMLFilterPara,sSQL,Cancel)\" for=\"km_RefEdit\"", "<Condition paramName='iyear' paramValue='2026'/>", "sSQL = \"fn_km\"");
             Assert.DoesNotContain("for=\"plain_RefEdit\"", script);
-            InOrder(script, "for=\"itemk2b_RefEdit\"", "keys = document.getElementById(\"cls_RefEdit\").getAttribute(\"DisplayText\")", "MsgAlert \"请先选择\"&document.getElementById(\"cls_id1\").innerText", "init(document.OBJLogin,cstr(Refid_k2b_bg) ,false,cstr(strXMLFilter))");
+            InOrder(script, "for=\"itemk2b_RefEdit\"", "keys = document.getElementById(\"cls_RefEdit\").getAttribute(\"DisplayText\")", "if not isnull(keys) then", "MsgAlert \"请先选择\"&document.getElementById(\"cls_id1\").innerText", "init(document.OBJLogin,cstr(Refid_k2b_bg) ,false,cstr(strXMLFilter))");
+            Assert.Equal(2, Count(script, "</Ref>\"\n\tcall document.getElementById(\"itemk2b_RefEdit\").init("));
         }
 
         [Fact]
