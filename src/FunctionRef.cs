@@ -36,6 +36,7 @@ namespace FunctionReference
                 D.ShowDialog();
                 // The expression is both written to result and returned.
                 result = D.funcresult;
+                D.Dispose();
                 return result;
             }
         }

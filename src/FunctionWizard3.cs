@@ -616,6 +616,7 @@ namespace FunctionReference
             script += "else if(document.getElementById(pcode+\"_c\") != null && document.getElementById(pcode+\"_c\").checked == true){result += va+\",\";}";
             script += "else if(document.getElementById(pcode+\"_RefEdit\").disabled == true || document.getElementById(pcode+\"_RefEdit\").Enabled == \"0\" || document.getElementById(pcode+\"_RefEdit\").readOnly == true){result += va+\",\";}";
             script += "else if(va == \"\"){result += va+\",\";}";
+            script += "else if (va ==\"月\" || va==\"季\" || va==\"全年\")\r\n\t\t\t{\r\n\t\t\t\tresult += va+\",\";\r\n\t\t\t}";
             script += "else{result += \"\\\"\"+va+\"\\\",\";}";
             script += "}";
             script += "var strfsz = document.getElementById(\"newrowid\").value;\r\nvar fszArray = new Array();\r\nfszArray = strfsz.split(\"?\");\r\n\r\nfor(var i=0; i<fszArray.length-1;i++)\r\n{\r\n\r\n\tvar pcode = fszArray[i];\r\n\tvar ifref = document.getElementById(pcode).getAttribute(\"DisplayText\");\r\n\tif(ifref == null)\r\n\t{\r\n\t    var va = document.getElementById(pcode).value;\r\n\t}\r\n\telse\r\n\t{\r\n\t    var va = document.getElementById(pcode).Text;\r\n\t}\r\n\r\n\tresult += va+\",\";\r\n}";
@@ -2230,6 +2231,7 @@ namespace FunctionReference
         {
             RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\UFSOFT\\WF\\V8.700\\INSTALL\\CURRENTINSTPATH");
             string installPath = (string)key.GetValue("");
+            key.Close();
             Assembly assembly = Assembly.LoadFile(installPath + assemblyName);
             string typeNamespace = assemblyName.Substring(assemblyName.LastIndexOf("\\") + 1);
             typeNamespace = typeNamespace.Substring(0, typeNamespace.LastIndexOf("."));
