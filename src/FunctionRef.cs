@@ -16,27 +16,27 @@ namespace FunctionReference
         public string GetResult(object objLogin, ref string result, string bizScenario, string fID, string fName)
         {
             string U8Server;
-            String P;
+            string sysPassword;
             // objLogin must be a U8Login._clsLogin, or the cast throws InvalidCastException.
             U8Server = ((U8Login._clsLogin)objLogin).dbServerName;
-            P = ((U8Login._clsLogin)objLogin).SysPassword;
-            IU8DSSSession dssSession = LoginService.CreateSession(U8Server, "UFSystem", "sa", P, "zh-CN");
+            sysPassword = ((U8Login._clsLogin)objLogin).SysPassword;
+            IU8DSSSession dssSession = LoginService.CreateSession(U8Server, "UFSystem", "sa", sysPassword, "zh-CN");
 
-            FunctionWizard3 D = new FunctionWizard3(objLogin, dssSession, fID, fName, bizScenario);
-            D.StartPosition = FormStartPosition.CenterScreen;
+            FunctionWizard3 wizard = new FunctionWizard3(objLogin, dssSession, fID, fName, bizScenario);
+            wizard.StartPosition = FormStartPosition.CenterScreen;
             // If the wizard's constructor sets isClose, the dialog is never shown, result keeps
             // the caller's value, and an empty string is returned.
-            if (D.isClose)
+            if (wizard.isClose)
             {
-                D.Close();
+                wizard.Close();
                 return "";
             }
             else
             {
-                D.ShowDialog();
+                wizard.ShowDialog();
                 // The expression is both written to result and returned.
-                result = D.funcresult;
-                D.Dispose();
+                result = wizard.funcresult;
+                wizard.Dispose();
                 return result;
             }
         }
