@@ -197,13 +197,13 @@ namespace FunctionReference
             script += GenFSZHandler();
             script += GenGetValue1();
             script += GenFillContent();
-            script += GenFillCon2();
-            script += GenFillCon3();
+            script += GenFillContent1();
+            script += GenFillContent2();
             script += GenShowAll();
             script += GenDelRows();
             script += GenAddRows();
             script += GenRefControl();
-            script += GenerateVBRefControl();
+            script += GenerateRefControlInit();
             script += GenChangeRow1();
             script += GenChangeRow3();
             script += GenerateMessageBox(funcID);
@@ -1876,7 +1876,7 @@ namespace FunctionReference
             return script;
         }
 
-        private string GenFillCon2()
+        private string GenFillContent1()
         {
             string script = "<script language=\"javascript\">";
             script += "function FillContent1(refTdID1,refTdID2,refTdID3, result){";
@@ -1937,7 +1937,7 @@ namespace FunctionReference
             return script;
         }
 
-        private string GenFillCon3()
+        private string GenFillContent2()
         {
             string script = "<script language=\"javascript\">";
             script += "function FillContent2(refTdID1,refTdID2,result){";
@@ -2056,7 +2056,7 @@ namespace FunctionReference
             return script;
         }
 
-        private string GenerateVBRefControl()
+        private string GenerateRefControlInit()
         {
             string script = "";
             script += "<script language=javascript>";
