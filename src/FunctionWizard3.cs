@@ -18,8 +18,8 @@ namespace FunctionReference
         private string bizScenario;
         public string funcresult;
         public bool isClose;
-        private string hrZTH;
-        private string hrZTND;
+        private string accountNumber;
+        private string accountYear;
         private object trustedActiveX;
         private WebBrowser axWebBrowser1;
         private Panel CTable;
@@ -34,8 +34,8 @@ namespace FunctionReference
             funcName = fName;
             bizScenario = biz;
             isClose = false;
-            hrZTH = ((U8Login._clsLogin)objLogin).cAcc_Id;
-            hrZTND = ((U8Login._clsLogin)objLogin).cIYear;
+            accountNumber = ((U8Login._clsLogin)objLogin).cAcc_Id;
+            accountYear = ((U8Login._clsLogin)objLogin).cIYear;
         }
 
         private void InitForm()
@@ -681,13 +681,13 @@ namespace FunctionReference
                     }
                     if (name == "账套号")
                     {
-                        script += "document.getElementById(\"" + pcode + "_RefEdit\").DisplayText = \"" + hrZTH + "\";";
-                        script += "document.getElementById(\"" + pcode + "_RefEdit\").Text = \"" + hrZTH + "\";";
+                        script += "document.getElementById(\"" + pcode + "_RefEdit\").DisplayText = \"" + accountNumber + "\";";
+                        script += "document.getElementById(\"" + pcode + "_RefEdit\").Text = \"" + accountNumber + "\";";
                     }
                     if (name == "账套年度")
                     {
-                        script += "document.getElementById(\"" + pcode + "_RefEdit\").DisplayText = \"" + hrZTND + "\";";
-                        script += "document.getElementById(\"" + pcode + "_RefEdit\").Text = \"" + hrZTND + "\";";
+                        script += "document.getElementById(\"" + pcode + "_RefEdit\").DisplayText = \"" + accountYear + "\";";
+                        script += "document.getElementById(\"" + pcode + "_RefEdit\").Text = \"" + accountYear + "\";";
                     }
                 }
 
