@@ -1016,26 +1016,26 @@ namespace FunctionReference
             return script;
         }
 
-        private string GenerateMultiExclude(ArrayList UpExcld, ArrayList DownExcld)
+        private string GenerateMultiExclude(ArrayList upExcluded, ArrayList downExcluded)
         {
             string script = "";
-            foreach (string pcode in UpExcld)
+            foreach (string pcode in upExcluded)
             {
-                script += GenerateMExcld(pcode, DownExcld);
+                script += GenerateMExclude(pcode, downExcluded);
             }
-            foreach (string pcode in DownExcld)
+            foreach (string pcode in downExcluded)
             {
-                script += GenerateMExcld(pcode, UpExcld);
+                script += GenerateMExclude(pcode, upExcluded);
             }
             return script;
         }
 
-        private string GenerateMExcld(string pcode, ArrayList Excld)
+        private string GenerateMExclude(string pcode, ArrayList excluded)
         {
             string script = "";
             script += "<script language=javascript>";
             script = script + "function " + pcode + "_dealmexclude(){";
-            int count = Excld.Count;
+            int count = excluded.Count;
             script = script + "if(document.getElementById(\"" + pcode + "_RefEdit\").getAttribute(\"DisplayText\")!=null){";
             script = script + "var pval = document.getElementById(\"" + pcode + "_RefEdit\").Text;}";
             script += "else{";
@@ -1044,7 +1044,7 @@ namespace FunctionReference
             script += "var paramarray = new Array();";
             for (int i = 0; i < count; i++)
             {
-                string other = Excld[i].ToString();
+                string other = excluded[i].ToString();
                 script = script + "if(document.getElementById(\"" + other + "_RefEdit\").getAttribute(\"DisplayText\")!=null){";
                 script = script + "var p" + i.ToString() + " = document.getElementById(\"" + other + "_RefEdit\").Text;";
                 script = script + "paramarray[" + i.ToString() + "] = p" + i.ToString() + ";}";
@@ -1070,11 +1070,11 @@ namespace FunctionReference
             {
                 if (i != count - 1)
                 {
-                    script = script + "excldMessage += document.getElementById(\"" + Excld[i].ToString() + "_id1\").innerText+\",\";";
+                    script = script + "excldMessage += document.getElementById(\"" + excluded[i].ToString() + "_id1\").innerText+\",\";";
                 }
                 else
                 {
-                    script = script + "excldMessage += document.getElementById(\"" + Excld[i].ToString() + "_id1\").innerText;";
+                    script = script + "excldMessage += document.getElementById(\"" + excluded[i].ToString() + "_id1\").innerText;";
                 }
             }
             script = script + "var pcodeMessage =document.getElementById(\"" + pcode + "_id1\").innerText;";
