@@ -146,11 +146,11 @@ namespace FunctionReference
             object result;
             if (theParams.Length == 2)
             {
-                result = method.Invoke(null, new object[] { (IU8DSSSession)theParams[0], (string)theParams[1] });
+                result = method.Invoke(null, new object[] { theParams[0], theParams[1] });
             }
             else
             {
-                result = method.Invoke(null, new object[] { (IU8DSSSession)theParams[0], (string)theParams[1], (string)theParams[2] });
+                result = method.Invoke(null, new object[] { theParams[0], theParams[1], theParams[2] });
             }
             return (string)result;
         }
