@@ -966,13 +966,13 @@ namespace FunctionReference
                     string handler = down.ConnTypeHandler;
                     if (handler == "multiparenthandler")
                     {
-                        script += GenerateAfterBrowser(pcode);
+                        script += GenerateAfterBrowse(pcode);
                         multiParentUp.Add(pcode);
                         break;
                     }
                     if (handler == "m1parenthandler")
                     {
-                        script += GenerateAfterBrowser1(pcode);
+                        script += GenerateAfterBrowse1(pcode);
                         m1ParentUp.Add(pcode);
                         break;
                     }
@@ -1527,7 +1527,7 @@ namespace FunctionReference
             return script;
         }
 
-        private string GenerateAfterBrowser(string pcode)
+        private string GenerateAfterBrowse(string pcode)
         {
             string script = "";
             script = script + "<script language=\"vbscript\" event=\"AfterBrowse(RstClass,RstGrid,sXML)\" for=\"" + pcode + "_RefEdit\">\n";
@@ -1541,7 +1541,7 @@ namespace FunctionReference
             return script;
         }
 
-        private string GenerateAfterBrowser1(string pcode)
+        private string GenerateAfterBrowse1(string pcode)
         {
             string script = "";
             script = script + "<script language=\"vbscript\" event=\"AfterBrowse(RstClass,RstGrid,sXML)\" for=\"" + pcode + "_RefEdit\">\n";
